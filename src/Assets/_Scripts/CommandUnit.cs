@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[System.Serializable]
+[CreateAssetMenu(fileName = "Command unit", menuName = "LaserChess/AI Commander", order = 1)]
+public class CommandUnit : AIBehaviour
+{
+    public override void Move(PieceController pawn, List<PieceController> enemies)
+    {
+        List<BoardTile> pMoves = pawn.possibleMoves();
+        if (pMoves.Count > 0)
+        {
+            if (enemies.Count > 0)
+            {
+                //Get the moveable tile farthest from the closest enemy
+                PieceController closest = enemies[0];
+                BoardTile candidate = pMoves[0];
+
+                foreach (BoardTile tile in pMoves)
+                {
+                    List<PieceController> cons = enemies.OrderBy(x => Vector3.Distance(x.transform.position, tile.transform.position)).ToList();
+                    if (Vector3.Distance(closest.transform.position, pawn.transform.position) > Vector3.Distance(cons[0].transform.position, pawn.transform.position))
+                    {
+                        closest = cons[0];
+                    }
+                    if (Vector3.Distance(closest.transform.position, tile.transform.position) > Vector3.Distance(closest.transform.position, candidate.transform.position))
+                    {
+                        candidate = tile;
+                    }
+                }
+
+                pawn.Move(candidate);
+            }
+            else
+            {
+                //Choose a random moveable tile
+                pawn.Move(pMoves[Random.Range(0, pMoves.Count)]);
+            }
+        }
+        else
+            pawn.moved = true;
+    }
+    public override void Attack(PieceController pawn, List<PieceController> enemies)
+    {
+        pawn.attacked = true;
+        pawn.attacking = false;
+    }
+
+    public override void VictoryCondition(MovementController owner)
+    {
+        bool loses = false;
+        foreach (PieceController pawn in owner.boardPieces)
+        {
+            CommandUnit cond = pawn.original.behaviour as CommandUnit;
+            if (cond != null)
+            {
+                loses = true;
+                break;
+            }
+        }
+        if (!loses)
+            owner.enemy.Win();
+    }
+}
