@@ -215,6 +215,7 @@ public class MainManager : MonoBehaviour
         for (int i = 0; i < 2; i++)
             players[i].Setup(currentBoardTemp.players[i].pieces, i);
         victoryText.gameObject.SetActive(false);
+        nextLevelButton.SetActive(false);
         turnPlayer = 1;
         gameOver = false;
     }
@@ -231,6 +232,7 @@ public class MainManager : MonoBehaviour
         for (int i = 0; i < 2; i++)
             players[i].Setup(currentBoardTemp.players[i].pieces, i);
         victoryText.gameObject.SetActive(false);
+        nextLevelButton.SetActive(false);
         turnPlayer = 1;
         gameOver = false;
     }
