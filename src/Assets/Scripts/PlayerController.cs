@@ -30,7 +30,6 @@ public class PlayerController : MovementController
 
         if (Input.GetKeyDown(KeyCode.Mouse0))
         {
-            Transform t = Camera.main.transform;
             RaycastHit hit;
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             if (Physics.Raycast(ray, out hit, 20))
