@@ -49,17 +49,17 @@ public class CommandUnit : AIBehaviour
 
     public override void VictoryCondition(MovementController owner)
     {
-        bool loses = false;
+        bool hasCommandUnit = false;
         foreach (PieceController pawn in owner.boardPieces)
         {
-            CommandUnit cond = pawn.original.behaviour as CommandUnit;
-            if (cond != null)
+            CommandUnit commandUnit = pawn.original.behaviour as CommandUnit;
+            if (commandUnit != null)
             {
-                loses = true;
+                hasCommandUnit = true;
                 break;
             }
         }
-        if (!loses)
+        if (!hasCommandUnit)
             owner.enemy.Win();
     }
 }
