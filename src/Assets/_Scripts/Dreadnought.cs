@@ -19,10 +19,10 @@ public class Dreadnought : AIBehaviour
 
                 foreach (BoardTile tile in pMoves)
                 {
-                    List<PieceController> cons = enemies.OrderBy(x => Vector3.Distance(x.transform.position, tile.transform.position)).ToList();
-                    if (Vector3.Distance(closest.transform.position, pawn.transform.position) > Vector3.Distance(cons[0].transform.position, pawn.transform.position))
+                    List<PieceController> enemiesByDistance = enemies.OrderBy(x => Vector3.Distance(x.transform.position, tile.transform.position)).ToList();
+                    if (Vector3.Distance(closest.transform.position, pawn.transform.position) > Vector3.Distance(enemiesByDistance[0].transform.position, pawn.transform.position))
                     {
-                        closest = cons[0];
+                        closest = enemiesByDistance[0];
                     }
                     if (Vector3.Distance(closest.transform.position, tile.transform.position) < Vector3.Distance(closest.transform.position, candidate.transform.position))
                     {
