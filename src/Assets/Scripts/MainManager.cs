@@ -107,7 +107,7 @@ public class MainManager : MonoBehaviour
         randomMap.players[1] = new BoardTemplate.PlayerField();
         curParticle = 0;
         particlePool = new ParticleTracker[10];
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < particlePool.Length; i++)
         {
             particlePool[i] = new ParticleTracker();
             particlePool[i].system = Instantiate(explosionPrefab.gameObject).GetComponent<ParticleSystem>();
