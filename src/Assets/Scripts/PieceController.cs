@@ -62,25 +62,25 @@ public class PieceController : MonoBehaviour
     public void PlayDialogue(int index)
     {
         int sayIt = Random.Range(0, 10);
-        AudioSource src = MainManager.refer.dialogueSrc;
+        AudioSource dialogueSrc = MainManager.refer.dialogueSrc;
         if (Time.time > lastDialog && sayIt > 6)
         {            
             switch (index)
             {
                 case 0:
-                    src.clip = original.onSelect;
+                    dialogueSrc.clip = original.onSelect;
                     break;
                 case 1:
-                    src.clip = original.onMove;
+                    dialogueSrc.clip = original.onMove;
                     break;
                 case 2:
-                    src.clip = original.onAttack;
+                    dialogueSrc.clip = original.onAttack;
                     break;
             }            
-            if(src.clip != null)
+            if(dialogueSrc.clip != null)
             {
-                lastDialog = Time.time + src.clip.length;
-                src.Play();
+                lastDialog = Time.time + dialogueSrc.clip.length;
+                dialogueSrc.Play();
             }
         }
     }
