@@ -111,7 +111,7 @@ public class PieceController : MonoBehaviour
         {
             if(possibleAttacks().Count > 0)
             {
-                aoe.transform.localScale = Vector3.one;
+                aoe.localScale = Vector3.one;
                 duration = 2;
                 src.clip = original.attackSound;
                 src.Play();
